@@ -18,6 +18,7 @@ namespace KEdPmaptBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKEdPmaptWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKEdPmaptWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKEdPmaptWCF/AS_GetParams", ReplyAction="http://kactus/IKEdPmaptWCF/AS_GetParamsResponse")]
