@@ -92,7 +92,9 @@ namespace KEdPmaptBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The channel is replaced on every call; valueA and valueB are kept so
+            if (com != null)
+                ((IClientChannel)com).Abort();
+            // The channel is aborted and replaced on every call; valueA and valueB are kept so
             // InicializaServer can rebuild the same endpoint after a connection failure.
             com = (new ServiceWrapper<ServiceReference.IKEdPmaptWCF>(valueA, valueB)).Channel;
         }
@@ -127,9 +129,8 @@ namespace KEdPmaptBD
 			}
 			catch (TimeoutException ex)
 			{
-				InicializaServer();
-				object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				return Result != null ? Result : DBNull.Value;
+				// The server may have applied the delta already, so a timeout is not retried.
+				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
 			}
 			catch (Exception ex)
 			{
@@ -214,7 +215,7 @@ namespace KEdPmaptBD
 			}
 			catch (TimeoutException ex)
 			{
-				// Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried; it is
+				// Unlike AS_GetRecords, a timeout here is not retried; it is
 				// reported with the fixed inactivity message, and only connection failures trigger
 				// a reconnect.
 				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
@@ -616,17 +617,8 @@ namespace KEdPmaptBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] flow2;
-
-                rpta = com.EjecutarSQL(
-                (object[])pDataIN,
-                out flow2,
-                out pStError);
-
-                pDataOUT = flow2;
-
-                return rpta;
+                // The server may have run the statement already, so a timeout is not retried.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,7 @@
 // Stand-in for the application server: a small WCF host, run under Mono, that implements the
 // IKEdPmaptWCF contract with rows kept in memory, so that KEdPmapt's code can run here.
-// Usage: mono AppServer.exe PORT
+// Usage: mono AppServer.exe PORT [DELAY_MS]; with DELAY_MS it answers each call that many
+// milliseconds late, as a slow server does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,10 +23,12 @@ namespace AppServer
 		static readonly Dictionary<string, object> parametros = new Dictionary<string, object>();
 		// Per session.
 		object empresa;
+		internal static int demora;
 
 		static void Log(string texto)
 		{
 			Console.WriteLine(texto);
+			Thread.Sleep(demora);
 		}
 
 		static string Texto(object[] datos, int indice)
@@ -223,6 +226,7 @@ namespace AppServer
 		static void Main(string[] args)
 		{
 			string direccion = "net.tcp://127.0.0.1:" + args[0] + "/KEdPmaptWCF";
+			KEdPmaptWCF.demora = args.Length > 1 ? int.Parse(args[1]) : 0;
 			ServiceHost host = new ServiceHost(typeof(KEdPmaptWCF));
 			ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKEdPmaptWCF), new NetTcpBinding(SecurityMode.None), direccion);
 			foreach (OperationDescription operacion in endpoint.Contract.Operations)

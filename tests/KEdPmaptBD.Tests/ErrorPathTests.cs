@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
 using KEdPmaptBD;
 using Xunit;
 
@@ -41,6 +42,24 @@ namespace KEdPmaptBD.Tests
 				standIn.Kill();
 				standIn.Start();
 				Assert.Equal(0, kedpmapt.EjecutarSQL(new object[] { "select 1" }, out object dataOut, out string error));
+			}
+		}
+
+		[Fact]
+		public void A_timeout_does_not_send_the_updates_or_the_SQL_again()
+		{
+			using (StandIn lento = new StandIn(1000))
+			{
+				KEdPmapt kedpmapt = StandIn.Conectar(lento.Port, "ana", "secreto");
+				StandIn.Plazo(kedpmapt, TimeSpan.FromMilliseconds(500));
+				object ownerData = "x", parametros = DBNull.Value;
+				Assert.Contains(Inactividad, Assert.Throws<COMException>(() => kedpmapt.AS_ApplyUpdates("lentos", new object[] { new object[] { "1", "Ana" } }, -1, out int errorCount, ref ownerData)).Message);
+				// A connection opened while the stand-in under Mono is still in the timed-out call waits, so the reconnect waits for that call to end.
+				Thread.Sleep(1000);
+				kedpmapt.AS_GetRecords("lentos", -1, out int recsOut, 0, "", ref parametros, ref ownerData);
+				Assert.Equal(1, recsOut);
+				StandIn.Plazo(kedpmapt, TimeSpan.FromMilliseconds(500));
+				Assert.Contains(Inactividad, Assert.Throws<COMException>(() => kedpmapt.EjecutarSQL(new object[] { "select 1" }, out object dataOut, out string error)).Message);
 			}
 		}
 

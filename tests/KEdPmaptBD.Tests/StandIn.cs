@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading.Tasks;
 using KEdPmaptBD;
 
@@ -13,10 +14,15 @@ namespace KEdPmaptBD.Tests
 	public sealed class StandIn : IDisposable
 	{
 		public readonly string Port = PuertoLibre();
+		readonly int demora;
 		Process proceso;
 
-		public StandIn()
+		public StandIn() : this(0) { }
+
+		/// <summary>A slow stand-in, that answers each call demora milliseconds late.</summary>
+		internal StandIn(int demora)
 		{
+			this.demora = demora;
 			Start();
 		}
 
@@ -32,7 +38,7 @@ namespace KEdPmaptBD.Tests
 		public void Start()
 		{
 			string exe = typeof(StandIn).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppServer").Value;
-			proceso = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port) { RedirectStandardOutput = true, RedirectStandardInput = true });
+			proceso = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " " + demora) { RedirectStandardOutput = true, RedirectStandardInput = true });
 			string linea = proceso.StandardOutput.ReadLine();
 			if (linea == null || !linea.StartsWith("Escuchando"))
 				throw new InvalidOperationException("The stand-in did not start: " + linea);
@@ -57,6 +63,12 @@ namespace KEdPmaptBD.Tests
 			if (login.Length > 0)
 				kedpmapt.ProgramLogin(login, out object dataOut, out string error);
 			return kedpmapt;
+		}
+
+		/// <summary>Gives the channel that kedpmapt holds now this operation timeout.</summary>
+		public static void Plazo(KEdPmapt kedpmapt, TimeSpan plazo)
+		{
+			((IContextChannel)typeof(KEdPmapt).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kedpmapt)).OperationTimeout = plazo;
 		}
 	}
 }
