@@ -42,7 +42,7 @@ namespace KEdPmaptBD.Tests
 			string linea = proceso.StandardOutput.ReadLine();
 			if (linea == null || !linea.StartsWith("Escuchando"))
 				throw new InvalidOperationException("The stand-in did not start: " + linea);
-			Task.Run(() => proceso.StandardOutput.ReadToEnd());
+			proceso.StandardOutput.ReadToEndAsync();
 		}
 
 		public void Kill()
