@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
-using System.Threading.Tasks;
 using KEdPmaptBD;
 
 namespace KEdPmaptBD.Tests
