@@ -344,17 +344,17 @@ namespace KEdPmaptBD
 			{
 				g_data_in = p_data_in;
 				 
-				object[] flow1=null; 
+				object[] dataOUT;
 				// The COM caller must pass a SAFEARRAY that marshals to object[]; anything else
 				// throws InvalidCastException, reported as a COMException with the plain message.
-				object[] flow2 = (object[])p_data_in;
+				object[] dataIN = (object[])p_data_in;
 				 
 				int result = com.ProgramLogin(
-				flow2,
-				out flow1,
+				dataIN,
+				out dataOUT,
 				out p_txtError);
 
-				p_data_out = flow1;
+				p_data_out = dataOUT;
 
 				return result;
 			}
@@ -386,25 +386,25 @@ namespace KEdPmaptBD
         object pDataIN,
         out object pDataOUT)
         {
-            object[] flow1;
+            object[] dataIN;
             // DBNull is sent as the one-element array [""]; any other non-array input throws
             // InvalidCastException before the try block.
             if (pDataIN is DBNull)
             {
-                flow1 = new object[1];
-                flow1[0] = "";
+                dataIN = new object[1];
+                dataIN[0] = "";
             }
             else 
-                flow1 = (object[])pDataIN;
+                dataIN = (object[])pDataIN;
             try
             { 
-                object[] flow2;
+                object[] dataOUT;
                  
                 int rpta = com.Generic(
-                flow1,
-                out flow2);
+                dataIN,
+                out dataOUT);
 
-                pDataOUT = flow2;
+                pDataOUT = dataOUT;
 
                 return rpta;
             }
@@ -488,18 +488,18 @@ namespace KEdPmaptBD
             {
                 // The cast sits inside the try, so a wrong argument type surfaces as a
                 // COMException prefixed with System.InvalidCastException.
-                object[] flow1 = (object[])pArrPrograma;
+                object[] arrPrograma = (object[])pArrPrograma;
 
-                object[] flow2;
+                object[] dataOUT;
                  
                 com.BuscarPathProgramaArreglo(
-                flow1,
+                arrPrograma,
                 pStParams,
                 pStTipUsua,
                 pStCodUsua,
-                out flow2);
+                out dataOUT);
 
-                pDataOUT = flow2;
+                pDataOUT = dataOUT;
             }
             catch (FaultException ex)
             {
@@ -524,9 +524,9 @@ namespace KEdPmaptBD
         {
             try
             {
-                object[] flow1 = (object[])pDataIN;
+                object[] dataIN = (object[])pDataIN;
 
-                int rpta = com.GenerarRMT(flow1);
+                int rpta = com.GenerarRMT(dataIN);
 
                 return rpta;
             }
@@ -553,8 +553,8 @@ namespace KEdPmaptBD
         { 
             try
             {
-                object[] flow1 = (object[])pDataIN;
-                com.AsignaEmpresa(flow1);
+                object[] dataIN = (object[])pDataIN;
+                com.AsignaEmpresa(dataIN);
             }
             catch (FaultException ex)
             {
@@ -579,20 +579,20 @@ namespace KEdPmaptBD
         out object pDataOUT,
         out string pStError)
         {
-            object[] flow1;
+            object[] dataIN;
             int rpta;
             try
             {
-                flow1 = (object[])pDataIN;
+                dataIN = (object[])pDataIN;
 
-                object[] flow2;
+                object[] dataOUT;
 
                 rpta = com.EjecutarSQL(
-                flow1,
-                out flow2,
+                dataIN,
+                out dataOUT,
                 out pStError);
 
-                pDataOUT = flow2;
+                pDataOUT = dataOUT;
 
                 return rpta;
             }
@@ -602,17 +602,17 @@ namespace KEdPmaptBD
             }
             catch (CommunicationException ex)
             {
-                // The retry recasts pDataIN rather than reusing flow1; both hold the same array,
+                // The retry recasts pDataIN rather than reusing dataIN; both hold the same array,
                 // since the first cast succeeded before the service call could fail.
                 InicializaServer();
-                object[] flow2;
+                object[] dataOUT;
 
                 rpta = com.EjecutarSQL(
                 (object[])pDataIN,
-                out flow2,
+                out dataOUT,
                 out pStError);
 
-                pDataOUT = flow2;
+                pDataOUT = dataOUT;
                 return rpta;
             }
             catch (TimeoutException ex)
