@@ -65,8 +65,8 @@ namespace KEdPmaptBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
         public KEdPmapt(){ }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace KEdPmaptBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // This calls the public ProgramLogin, which overwrites g_data_in with the same value
             // and swallows connection and timeout failures as a 0 result, so a reconnect that
             // still cannot reach the server does not throw here; the retried call that follows is
@@ -90,8 +90,8 @@ namespace KEdPmaptBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_puerto = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             // The channel is aborted and replaced on every call; valueA and valueB are kept so
