@@ -148,7 +148,7 @@ namespace KEdPmaptBD
 			if (Params is DBNull)
 				Params = "";
 			object[] p;
-			if (Params is object[] && !(Params is DBNull))
+			if (Params is object[])
 				p = (object[])Params;
 			else
 			{
@@ -526,9 +526,7 @@ namespace KEdPmaptBD
             {
                 object[] dataIN = (object[])pDataIN;
 
-                int rpta = com.GenerarRMT(dataIN);
-
-                return rpta;
+                return com.GenerarRMT(dataIN);
             }
             catch (FaultException ex)
             {
