@@ -28,6 +28,7 @@ namespace AppServer
 		static void Log(string texto)
 		{
 			Console.WriteLine(texto);
+			// Every operation logs before it answers, so a slow stand-in waits here.
 			Thread.Sleep(demora);
 		}
 
